@@ -8,7 +8,7 @@ namespace ObviNo.Connectors45.BigCommerce
     {
         public const string PULL_CONNECTOR_NAME = "BigCommerce Reader";
         public const string PULL_CONNECTOR_ICON = "BigCommerceLogo.bmp";
-        public const string PULL_META_DOCUMENT = "PushMetaDocument.xml";
+        public const string PULL_META_DOCUMENT = "PullMetaDocument.xml";
 
 
         public const string PUSH_CONNECTOR_NAME = "BigCommerce Connector";

@@ -6,7 +6,6 @@ namespace ObviNo.Connectors45.BigCommerce
     using System.Collections.Generic;
     using Realisable.Data.Transform;
     using System.Reflection;
-    using Realisable.Data.Repository;
     using Realisable.Log;
 
     /// <summary>

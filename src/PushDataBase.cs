@@ -1,6 +1,5 @@
 namespace ObviNo.Connectors45.BigCommerce
 {
-    using Realisable.Data.Repository;
     using Realisable.Data.Transform;
     using Realisable.Resources;
     using Realisable.Utils.DTO;

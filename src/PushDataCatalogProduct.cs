@@ -1,8 +1,6 @@
 using System;
-using Realisable.Data;
 using Realisable.Data.Transform;
 using Realisable.Log;
-using Realisable.JobDefinition.Import;
 using Realisable.Resources;
 using ObviNo.Connectors45.BigCommerce.Entities;
 
@@ -73,15 +71,15 @@ namespace ObviNo.Connectors45.BigCommerce
 				string msg = "Error processing " + ENTITY_DESC + " record.";
 				switch (_errorAction)
 				{
-					// Stop logs and rethrows so the whole run halts; Retry and Continue only log
+					// Discard logs and rethrows so the whole run halts; Resave and Skip only log
 					// and swallow the error.
-					case eTransformErrorAction.Stop:
+					case eTransformErrorAction.Discard:
 						_importHelper.LogError(transaction, ex, string.Format("{0}  The entry will be discarded.", msg));
 						throw;
-					case eTransformErrorAction.Retry:
+					case eTransformErrorAction.Resave:
 						_importHelper.LogError(transaction, ex, string.Format("{0}  The entry will attempt to re-save.", msg));
 						break;
-					case eTransformErrorAction.Continue:
+					case eTransformErrorAction.Skip:
 						_importHelper.LogError(transaction, ex, string.Format("{0}  The entry will be discarded.", msg));
 						break;
 				}

@@ -1,8 +1,6 @@
 using System;
-using Realisable.Data;
 using Realisable.Data.Transform;
 using Realisable.Log;
-using Realisable.JobDefinition.Import;
 using Realisable.Resources;
 using ObviNo.Connectors45.BigCommerce.Entities;
 
@@ -84,15 +82,15 @@ namespace ObviNo.Connectors45.BigCommerce
 				string msg = "Error processing " + ENTITY_DESC + " record.";
 				switch (_errorAction)
 				{
-					case eTransformErrorAction.Stop:
+					case eTransformErrorAction.Discard:
 						_importHelper.LogError(transaction, ex, string.Format("{0}  The entry will be discarded.", msg));
 						throw;
-					// Retry only logs and returns; any re-save would have to come from the caller,
+					// Resave only logs and returns; any re-save would have to come from the caller,
 					// since nothing here repeats the call.
-					case eTransformErrorAction.Retry:
+					case eTransformErrorAction.Resave:
 						_importHelper.LogError(transaction, ex, string.Format("{0}  The entry will attempt to re-save.", msg));
 						break;
-					case eTransformErrorAction.Continue:
+					case eTransformErrorAction.Skip:
 						_importHelper.LogError(transaction, ex, string.Format("{0}  The entry will be discarded.", msg));
 						break;
 				}

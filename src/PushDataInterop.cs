@@ -113,14 +113,19 @@ namespace ObviNo.Connectors45.BigCommerce
         /// <returns>An import process object.</returns>
         private IImportProcess CreateImportObject()
         {
-            // Only SalesInvoice is supported. Any other value throws NotImplementedException
-            // before any transaction is read.
+            // A value that is not an ImportTypeEnum name throws before any transaction is read.
             ImportTypeEnum importId = Converter.ConvertTo<ImportTypeEnum>(_transformDef.Options.GetProperty<string>(GlobalResources.SYS_CONNECT_TRAN_TYPE_OPT));
 
             switch (importId)
             {
                 case ImportTypeEnum.SalesInvoice:
                     return new PushDataSalesInvoice();
+
+                case ImportTypeEnum.CatalogProduct:
+                    return new PushDataCatalogProduct();
+
+                case ImportTypeEnum.CatalogProductVariant:
+                    return new PushDataCatalogProductVariant();
 
                 default:
                     throw new NotImplementedException(string.Format("We do not support Import Type '{0}'", importId));

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Realisable.Utils.Rest;
 
 namespace ObviNo.Connectors45.BigCommerce.Entities
 {
