@@ -46,8 +46,7 @@ namespace ObviNo.Connectors45.BigCommerce
         {
             TraceWriter.Write(string.Format("SetField(ApplicationObject, {0}, Transaction)", fieldName));
 
-            // Unlike the other overloads, this one only traces a failure and swallows it. A bad
-            // value leaves the property as it was, and the caller is not told.
+            // Like the other overloads, a failure is passed on to the caller; this one traces it first.
             try
             {                
                 _currentTran = transaction;
@@ -60,6 +59,7 @@ namespace ObviNo.Connectors45.BigCommerce
             catch (Exception ex)
             {
                 TraceWriter.Write("SetFieldException! " + ex.Message);
+                throw;
             }
             finally
             {
@@ -140,9 +140,9 @@ namespace ObviNo.Connectors45.BigCommerce
                     else
                         newValue = Convert.ToBoolean(value);
                 }
-            }
 
-            property.SetValue(appObject, newValue, null);
+                property.SetValue(appObject, newValue, null);
+            }
         }
 
         /// <summary>

@@ -123,8 +123,8 @@ namespace ObviNo.Connectors45.BigCommerce
             ReaderPositionState state = _readerState.Peek();
 
             // With the position starting at -1, the first call selects the first record. For 3
-            // records, the calls return true, true, true, false.
-            if (state.CurrentNodes.Count > state.CurrentPosition + 1)
+            // records, the calls return true, true, true, false. An empty state has no records.
+            if (state.CurrentNodes != null && state.CurrentNodes.Count > state.CurrentPosition + 1)
             {
                 state.CurrentPosition++;
                 state.CurrentNode = state.CurrentNodes[state.CurrentPosition];

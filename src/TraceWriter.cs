@@ -72,9 +72,7 @@ namespace ObviNo.Connectors45.BigCommerce
         [CallerFilePath] string sourceFilePath = "",
         [CallerLineNumber] int sourceLineNumber = 0)
         {
-            // The caller details recorded by Write here are WriteError's own, not those of
-            // WriteError's caller.
-            Write(string.Format("ERROR - {0}", message));
+            Write(string.Format("ERROR - {0}", message), memberName, sourceFilePath, sourceLineNumber);
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ public class ConnectorTests : ITransformAuditController, IDisposable
 {
     private const string STORE = @"{
         products: [ { id: 111, sku: 'SHIRT', inventory_level: 5 }, { id: 112, sku: 'MUG', inventory_level: 10 } ],
-        variants: [ { id: 201, product_id: 113, inventory_level: 3 }, { id: 202, product_id: 113, inventory_level: 4 },
+        variants: [ { id: 201, product_id: 113, inventory_level: 3 }, { id: 202, product_id: 113, inventory_level: 4, is_free_shipping: true, purchasing_disabled: true },
                     { id: 203, product_id: 113, inventory_level: 2 } ],
         orders: [ { id: 100, status_id: 11, billing_address: { city: 'Leeds' } }, { id: 101, status_id: 11 },
                   { id: 102, status_id: 1 }, { id: 103, status_id: 11 } ],
@@ -112,6 +112,7 @@ public class ConnectorTests : ITransformAuditController, IDisposable
 
             Assert.False(reader.MoveChild("Refunds"));
             Assert.Equal(0, reader.RecordCount);
+            Assert.False(reader.MoveNext());
             reader.MoveParent();
 
             Assert.True(reader.MoveNext());
@@ -146,6 +147,8 @@ public class ConnectorTests : ITransformAuditController, IDisposable
         Push("CatalogProductVariant", eTransformErrorAction.Skip, Tran("CatalogProductVariant", "Id=202;ProductId=113;InventoryLevel=9"));
         Assert.Equal(new[] { "process", "update" }, _events);
         Assert.Equal(9, Stored("variants", 202, "inventory_level"));
+        // The flags that the push does not set are left as they were.
+        Assert.True((bool)_server.Store["variants"][1]["is_free_shipping"] && (bool)_server.Store["variants"][1]["purchasing_disabled"]);
     }
 
     [Fact]

@@ -21,9 +21,8 @@ namespace ObviNo.Connectors45.BigCommerce.Entities
 
         public ClientResponse<Response<List<Product>>> GetBySku(string sku)
         {
-            // The SKU is appended as is, without URL encoding, so characters such as '&' or ','
-            // would change the query.
-            return GetData<Response<List<Product>>>( "catalog/products?sku:in=" + sku );
+            // The SKU is URL encoded, so characters such as '&' stay part of it.
+            return GetData<Response<List<Product>>>( "catalog/products?sku:in=" + System.Uri.EscapeDataString(sku) );
         }
 
         public ClientResponse<Product> UpdateInventoryLevel(Product product)

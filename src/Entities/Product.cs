@@ -55,18 +55,14 @@ namespace ObviNo.Connectors45.BigCommerce.Entities
         [JsonProperty("depth")]
         public virtual decimal? Depth { get; set; }
 
-        /// <summary>
-        /// These two are non-nullable, so a variant PUT always sends false for them unless they are
-        /// set, even with null values ignored.
-        /// </summary>
         [JsonProperty("is_free_shipping")]
-        public virtual bool IsFreeShipping { get; set; }
+        public virtual bool? IsFreeShipping { get; set; }
 
         [JsonProperty("fixed_cost_shipping_price")]
         public virtual decimal? FixedCostShippingPrice { get; set; }
 
         [JsonProperty("purchasing_disabled")]
-        public virtual bool PurchasingDisabled { get; set; }
+        public virtual bool? PurchasingDisabled { get; set; }
 
         [JsonProperty("purchasing_disabled_message")]
         public virtual string PurchasingDisabledMessage { get; set; }
