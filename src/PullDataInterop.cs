@@ -124,7 +124,7 @@ namespace ObviNo.Connectors45.BigCommerce
 
             // With the position starting at -1, the first call selects the first record. For 3
             // records, the calls return true, true, true, false. An empty state has no records.
-            if (state.CurrentNodes != null && state.CurrentNodes.Count > state.CurrentPosition + 1)
+            if (RecordCount > state.CurrentPosition + 1)
             {
                 state.CurrentPosition++;
                 state.CurrentNode = state.CurrentNodes[state.CurrentPosition];
