@@ -206,9 +206,9 @@ namespace ObviNo.Connectors45.BigCommerce
         /// <param name="transformDef">Transform document that the reader belongs.</param>
         private void GetReaderOptions(TransformDefinition transformDef)
         {
-            _readerOptionOrderStatus = transformDef.Options.GetProperty("OptionOrderStatus");
-            _readerOptionOrderLimit = transformDef.Options.GetProperty("OptionOrderLimit");
-            _readerOptionOrderStartingId = transformDef.Options.GetProperty("OptionOrderStartingId");
+            _readerOptionOrderStatus = transformDef.Options.GetProperty(Constants.OPTION_ORDER_STATUS);
+            _readerOptionOrderLimit = transformDef.Options.GetProperty(Constants.OPTION_ORDER_LIMIT);
+            _readerOptionOrderStartingId = transformDef.Options.GetProperty(Constants.OPTION_ORDER_STARTING_ID);
         }
     }
 }

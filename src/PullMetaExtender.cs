@@ -33,7 +33,7 @@ namespace ObviNo.Connectors45.BigCommerce
         public Bitmap ConnectorBitmap
         {
             // Each read creates a new Bitmap, which the caller owns and should dispose.
-            get { return new Bitmap(ResourceHelper.GetEmbeddedResource("BigCommerceLogo.bmp", GetType().Assembly)); }
+            get { return new Bitmap(ResourceHelper.GetEmbeddedResource(Constants.PULL_CONNECTOR_ICON, GetType().Assembly)); }
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace ObviNo.Connectors45.BigCommerce
         /// <returns>Name of connector in specified language</returns>
         public string PrettifiedConnectorName(string language)
         {
-            return "BigCommerce Reader";
+            return Constants.PULL_CONNECTOR_NAME;
         }
 
         /// <summary>
@@ -162,9 +162,9 @@ namespace ObviNo.Connectors45.BigCommerce
             IList<ReaderOption> options = new List<ReaderOption>();
 
             // These ids must match the names PullDataInterop reads from the transform options.
-            options.Add(new ReaderOption("OptionOrderStatus", "Order Status"));
-            options.Add(new ReaderOption("OptionOrderLimit", "Order Limit"));
-            options.Add(new ReaderOption("OptionOrderStartingId", "Order Starting Id"));
+            options.Add(new ReaderOption(Constants.OPTION_ORDER_STATUS, "Order Status"));
+            options.Add(new ReaderOption(Constants.OPTION_ORDER_LIMIT, "Order Limit"));
+            options.Add(new ReaderOption(Constants.OPTION_ORDER_STARTING_ID, "Order Starting Id"));
 
             return options;
         }
@@ -185,9 +185,9 @@ namespace ObviNo.Connectors45.BigCommerce
             {
                 // options and optionValues are parallel: the value at index i belongs to option i.
                 ReaderOption option = options[index];
-                if (option.Id == "OptionOrderStatus")
+                if (option.Id == Constants.OPTION_ORDER_STATUS)
                     orderStatus = optionValues[index];
-                else if (option.Id == "OptionOrderLimit")
+                else if (option.Id == Constants.OPTION_ORDER_LIMIT)
                     orderLimit = optionValues[index];
             }
         }

@@ -23,7 +23,7 @@ namespace ObviNo.Connectors45.BigCommerce
         public PushMetaExtender()
         {
             // The metadata is loaded once per instance from the embedded PushMetaDocument.xml.
-            _metaDocument = new MetaDataDocument(ResourceHelper.GetEmbeddedResource("PushMetaDocument.xml", GetType().Assembly));
+            _metaDocument = new MetaDataDocument(ResourceHelper.GetEmbeddedResource(Constants.PUSH_META_DOCUMENT, GetType().Assembly));
         }
 
         /// <summary>
@@ -32,7 +32,7 @@ namespace ObviNo.Connectors45.BigCommerce
         public Bitmap ConnectorBitmap
         {
             // Each read creates a new Bitmap, which the caller owns and should dispose.
-            get { return new Bitmap(ResourceHelper.GetEmbeddedResource("BigCommerceLogo.bmp", GetType().Assembly)); }
+            get { return new Bitmap(ResourceHelper.GetEmbeddedResource(Constants.PUSH_CONNECTOR_ICON, GetType().Assembly)); }
         }
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace ObviNo.Connectors45.BigCommerce
         {
             // This name differs from the reader's, so the two extenders show up as separate
             // connectors.
-            return "BigCommerce Connector";
+            return Constants.PUSH_CONNECTOR_NAME;
         }
     }
 }
