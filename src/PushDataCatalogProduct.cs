@@ -44,7 +44,7 @@ namespace ObviNo.Connectors45.BigCommerce
 				// know, ends up here.
 				if ( ! id.HasValue ) { throw new Exception("Unable to lookup product id."); }
 
-				var o = new Product() {
+				var product = new Product() {
 					Id = id.Value
 				};
 
@@ -54,15 +54,15 @@ namespace ObviNo.Connectors45.BigCommerce
 					string invLvlStr = transaction.GetValue<string>(INVENTORY_LEVEL_FIELD);
 					int invLvl;
 					if ( Int32.TryParse(invLvlStr, out invLvl) ) {
-						o.InventoryLevel = invLvl;
+						product.InventoryLevel = invLvl;
 					}
 				}
 
 				if ( transaction.IsFieldSet(INVENTORY_TRACKING_FIELD) ) {
-					o.InventoryTracking = transaction.GetValue<string>(INVENTORY_TRACKING_FIELD);
+					product.InventoryTracking = transaction.GetValue<string>(INVENTORY_TRACKING_FIELD);
 				}
 
-				_client.UpdateProduct(o);
+				_client.UpdateProduct(product);
 
 				_importHelper.AuditController.OnUpdate(_transformId, transaction);
 			}

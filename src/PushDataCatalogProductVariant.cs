@@ -44,13 +44,13 @@ namespace ObviNo.Connectors45.BigCommerce
                 // this push always requires a level.
                 var invLvlStr = transaction.GetValue<string>(INVENTORY_LEVEL_FIELD);
 
-                var p = new Variant();
+                var variant = new Variant();
 
                 int id;
                 // Every value must parse as an integer; the first failure throws with the
                 // offending text and no update call is made.
                 if ( Int32.TryParse(idStr, out id) ) {
-                    p.Id = id;
+                    variant.Id = id;
                 }
                 else {
                     throw new Exception("Value in 'Id' (" + idStr + ") cannot be converted to integer.");
@@ -58,7 +58,7 @@ namespace ObviNo.Connectors45.BigCommerce
 
                 int productId;
                 if ( Int32.TryParse(productIdStr, out productId) ) {
-                    p.ProductId = productId;
+                    variant.ProductId = productId;
                 }
                 else {
                     throw new Exception("Value in 'ProductId' (" + productIdStr + ") cannot be converted to integer.");
@@ -66,14 +66,14 @@ namespace ObviNo.Connectors45.BigCommerce
 
                 int invLvl;
                 if ( Int32.TryParse(invLvlStr, out invLvl) ) {
-                    p.InventoryLevel = invLvl;
+                    variant.InventoryLevel = invLvl;
                 }
                 else {
                     throw new Exception("Value in 'InventoryLevel' (" + invLvlStr + ") cannot be converted to integer.");
                 }
 
 				// Audit is recorded only after the update call returns without throwing.
-				_client.UpdateProductVariant(p);
+				_client.UpdateProductVariant(variant);
 
 				_importHelper.AuditController.OnUpdate(_transformId, transaction);
 			}

@@ -89,19 +89,19 @@ namespace ObviNo.Connectors45.BigCommerce
             {
                 // Each line holds the thread id, the caller's file path and line, the member name
                 // and the message.
-                string out1 = string.Format("{0} ({1} - Line {2}) - {3} - {4}",
+                string traceLine = string.Format("{0} ({1} - Line {2}) - {3} - {4}",
                     Thread.CurrentThread.ManagedThreadId, sourceFilePath, sourceLineNumber, memberName, message);
 
                 // While a debugger is attached, the line also goes to debug output, in addition to
                 // the trace file.
                 if (Debugger.IsAttached)
-                    Debug.WriteLine(out1);
+                    Debug.WriteLine(traceLine);
 
                 try
                 {
                     // Failures to write the trace are absorbed, so tracing can never interrupt an
                     // import.
-                    TraceUtility.WriteToTrace(FILE_NAME, out1);
+                    TraceUtility.WriteToTrace(FILE_NAME, traceLine);
                 }
                 catch
                 {
