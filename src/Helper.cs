@@ -22,7 +22,7 @@ namespace ObviNo.Connectors45.BigCommerce
         public static string Strip( string value )
         {
             // Carriage returns are not removed.
-            char[] charactersToRemove = new char[] { (char)0x000A, (char)0x0009};
+            char[] charactersToRemove = new char[] { '\n', '\t' };
             foreach (char c in charactersToRemove)
             {
                 while (value.Contains(c)){

@@ -101,10 +101,9 @@ namespace ObviNo.Connectors45.BigCommerce
 
             object newValue = null;
 
-            Type ao = appObject.GetType();
             // Matches only public instance properties declared on the concrete type itself, not
             // inherited ones. The name match is case-sensitive.
-            PropertyInfo property = ao.GetProperty(fieldName, BindingFlags.Public | BindingFlags.DeclaredOnly | BindingFlags.Instance);
+            PropertyInfo property = appObject.GetType().GetProperty(fieldName, BindingFlags.Public | BindingFlags.DeclaredOnly | BindingFlags.Instance);
             if (property != null)
             {
                 Type pType = property.PropertyType;

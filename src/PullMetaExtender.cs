@@ -84,8 +84,6 @@ namespace ObviNo.Connectors45.BigCommerce
                 // change persists for later reads.
                 foreach (RecordAttributes record in _metaDocument[_currentImportId])
                 {
-                    string metaId = _currentImportId + "-" + record.Id;
-
                     List<FieldAttributes> fields = record.Fields;
 
                     foreach (FieldAttributes fld in fields)
